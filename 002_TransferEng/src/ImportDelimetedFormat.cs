@@ -1,0 +1,6 @@
+namespace TransferEng
+{
+    public class ImportDelimetedFormat : ImportBase
+    {
+    }
+}
