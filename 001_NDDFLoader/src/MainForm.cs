@@ -389,7 +389,7 @@ namespace NDDFLoader
 
             // Connects to master; the target database name is passed separately in
             // ProvideConnectionString.
-            string cs = "data source=" + WaspMembers.DatabaseServer +
+            string cs = "data source=" + WaspMembers.ServerName +
                 ";initial catalog=master" +
                 ";persist security info=False" +
                 ";workstation id=LanroRix" +

@@ -37,6 +37,18 @@ namespace TransferEng
 
         #endregion
 
+        #region Properties
+
+        /// <summary>
+        /// The name of the definition that the engine was set up with.
+        /// </summary>
+        public string TransferID
+        {
+            get { return m_sDefinitionName; }
+        }
+
+        #endregion
+
         #region Special Events
 
         public event TransferCallback PreTranslateEvent;
