@@ -161,7 +161,7 @@ namespace NDDFLoader
                 // handler.
                 while (bRun && !m_bFinished)
                 {
-                    int nCurrentIndex = 0;
+                    int nCurrentIndex = 1;
                     bRun = false;
                     foreach (Thread thrd in m_threads)
                     {
@@ -169,8 +169,8 @@ namespace NDDFLoader
                         {
                             UpdateMessage("Running - " + engs[nCurrentIndex].TransferID);
                             bRun = true;
-                            nCurrentIndex++;
                         }
+                        nCurrentIndex++;
                     }
 
                     // Wait for 5 seconds before testing again.
@@ -192,7 +192,7 @@ namespace NDDFLoader
                     bRun = true;
                     while (bRun && !m_bFinished)
                     {
-                        int nCurrentIndex = 6;
+                        int nCurrentIndex = 1;
                         bRun = false;
                         foreach (Thread thrd in m_threads)
                         {
@@ -200,8 +200,8 @@ namespace NDDFLoader
                             {
                                 UpdateMessage("Running - " + engs[nCurrentIndex].TransferID);
                                 bRun = true;
-                                nCurrentIndex++;
                             }
+                            nCurrentIndex++;
                         }
                         // Wait for 5 seconds before testing again.
                         System.Threading.Thread.Sleep(5000);

@@ -133,12 +133,12 @@ namespace TransferEng
             while (bContinue && m_Import != null && m_Export != null)
             {
                 nLineCount++;
-                args.RecordCount = nLineCount;
                 try
                 {
                     DataRow dr = Translate();
                     if (dr != null)
                     {
+                        args.RecordCount = nLineCount;
                         m_Export.WriteRecord(dr);
 
                         if (PostTranslateEvent != null)
