@@ -40,8 +40,7 @@ namespace TransferEng
             foreach (DataColumn dc in dr.Table.Columns)
             {
                 string sReplaceMarker = "#" + dc.ColumnName + "#";
-                dr[dc.ColumnName] = Wasp.DataAccess.WtSqlBase.FixQuotes(dr[dc.ColumnName].ToString());
-                sFinalStatement = sFinalStatement.Replace(sReplaceMarker, dr[dc.ColumnName].ToString());
+                sFinalStatement = sFinalStatement.Replace(sReplaceMarker, Wasp.DataAccess.WtSqlBase.FixQuotes(dr[dc.ColumnName].ToString()));
             }
 
             Log(Wasp.Utility.WtLogLevel.Debug, sFinalStatement);
