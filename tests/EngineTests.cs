@@ -43,8 +43,7 @@ namespace NDDFLoader.Tests
         /// </summary>
         private void Transfer(string sOnError, params string[] lines)
         {
-            string sDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(sDir);
+            string sDir = TestDb.NewFolder();
             string sXml = Path.Combine(sDir, "test.xml");
             string sInput = Path.Combine(sDir, "codes.txt");
             File.WriteAllText(sXml, Definition.Replace("</export>", sOnError + "</export>"));

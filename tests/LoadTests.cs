@@ -54,8 +54,7 @@ namespace NDDFLoader.Tests
         /// </summary>
         private static string NewWorkingFolder()
         {
-            string sDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(sDir);
+            string sDir = TestDb.NewFolder();
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Import.xml"), Path.Combine(sDir, "Import.xml"));
             Environment.CurrentDirectory = sDir;
             return sDir;
@@ -120,8 +119,7 @@ namespace NDDFLoader.Tests
         [Fact]
         public void LoadsFromTheArchive()
         {
-            string sStaging = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(sStaging);
+            string sStaging = TestDb.NewFolder();
             WriteDataFiles(sStaging);
             string sDir = NewWorkingFolder();
             new FastZip().CreateZip(Path.Combine(sDir, "NDDF.zip"), sStaging, false, null);

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using MySqlConnector;
 using Wasp.Utility;
 using Xunit;
@@ -9,10 +11,21 @@ using Xunit;
 namespace NDDFLoader.Tests
 {
     /// <summary>
-    /// Reads the test database with the settings that SetDatabaseInformation last loaded.
+    /// What the tests share: new folders, and reads of the test database with the settings
+    /// that SetDatabaseInformation last loaded.
     /// </summary>
     internal static class TestDb
     {
+        /// <summary>
+        /// A new empty folder under the temp path.
+        /// </summary>
+        public static string NewFolder()
+        {
+            string sDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(sDir);
+            return sDir;
+        }
+
         /// <summary>
         /// Runs a statement and returns its rows, each row's values joined by '|'.
         /// </summary>
