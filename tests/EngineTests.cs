@@ -58,7 +58,15 @@ namespace NDDFLoader.Tests
                 m_nLastCount = args.RecordCount;
                 return true;
             };
-            eng.DoTransfer(sXml, "codes", sInput, null);
+            try
+            {
+                eng.DoTransfer(sXml, "codes", sInput, null);
+            }
+            finally
+            {
+                // The engine must have let go of the input file.
+                File.Open(sInput, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -62,19 +64,44 @@ namespace NDDFLoader.Tests
 
         /// <summary>
         /// Runs LoadFiles on a thread of its own, as the form does, after stale rows are put in
-        /// the tables that the load must clear.
+        /// the tables that the load must clear. This thread handles the form's messages, as the
+        /// form's own thread does, and closes each message box; their captions are returned.
         /// </summary>
-        private static void Load(MainForm form)
+        private static List<string> Load(MainForm form)
         {
             form.SetDatabaseInformation();
             TestDb.Query("insert into routes (LISTING_SEQ_NO) values ('stale')");
             TestDb.Query("update ndc_version set last_loaded = null");
 
+            List<Form> boxes = new List<Form>();
             MethodInfo loadFiles = typeof(MainForm).GetMethod("LoadFiles", BindingFlags.NonPublic | BindingFlags.Instance);
             Thread thread = new Thread(() => loadFiles.Invoke(form, null));
             thread.IsBackground = true;
-            thread.Start();
-            Assert.True(thread.Join(120000), "the load did not end");
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+            {
+                timer.Interval = 100;
+                timer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        if (box != form && !boxes.Contains(box))
+                        {
+                            boxes.Add(box);
+                            box.BeginInvoke(new MethodInvoker(box.Close));
+                        }
+                    }
+                };
+                timer.Start();
+                thread.Start();
+                DateTime dtEnd = DateTime.Now.AddMinutes(2);
+                while (thread.IsAlive && DateTime.Now < dtEnd)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+            }
+            Assert.False(thread.IsAlive, "the load did not end");
+            return boxes.ConvertAll(box => box.Text);
         }
 
         private static T Control<T>(MainForm form, string sName)
@@ -89,7 +116,7 @@ namespace NDDFLoader.Tests
             using (MainForm form = new MainForm())
             {
                 File.Delete(WaspLogger.LogFileName);
-                Load(form);
+                Assert.Empty(Load(form));
 
                 int[] expected = { 2, 2, 2, 2, 2, 2, 0, 0, 0, 2, 0 };
                 for (int i = 0; i < Tables.Length; i++)
@@ -116,6 +143,49 @@ namespace NDDFLoader.Tests
             }
         }
 
+        /// <summary>
+        /// The cross-thread check that Windows makes under a debugger is on.
+        /// </summary>
+        [Fact]
+        public void MissingDataFilesCloseTheForm()
+        {
+            NewWorkingFolder();
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (MainForm form = new MainForm())
+                {
+                    // The form's window exists once it is shown.
+                    Assert.NotEqual(IntPtr.Zero, form.Handle);
+                    Assert.Equal(new string[] { "Warning" }, Load(form));
+                    Assert.True(form.IsDisposed, "the form is still open");
+                }
+            }
+            finally
+            {
+                System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
+            }
+        }
+
+        /// <summary>
+        /// Without Import.xml beside the data files, the load fails.
+        /// </summary>
+        [Fact]
+        public void AFailedLoadIsNotShownAsFinished()
+        {
+            string sDir = TestDb.NewFolder();
+            WriteDataFiles(sDir);
+            Environment.CurrentDirectory = sDir;
+            using (MainForm form = new MainForm())
+            {
+                // The box that shows the exception.
+                Assert.Single(Load(form));
+                typeof(MainForm).GetMethod("timerUpdateCounts_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.Equal("Failed", Control<Label>(form, "lblProgress").Text);
+                Assert.NotEqual(100, Control<ProgressBar>(form, "pbPercent").Value);
+            }
+        }
+
         [Fact]
         public void LoadsFromTheArchive()
         {
@@ -127,7 +197,7 @@ namespace NDDFLoader.Tests
 
             using (MainForm form = new MainForm())
             {
-                Load(form);
+                Assert.Empty(Load(form));
 
                 Assert.Equal(new string[] { "ACME PHARMA", "O'BRIEN LABS" }, TestDb.Query("select FIRM_NAME from firms order by LBLCODE"));
                 Assert.Equal("2", TestDb.Query("select count(*) from listings")[0]);

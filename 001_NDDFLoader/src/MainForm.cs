@@ -19,8 +19,9 @@ namespace NDDFLoader
         string m_sConnectionString = string.Empty;
         string m_sMessage = string.Empty;
         double m_dTotalRecords = 0;
-        DateTime m_dtStart;
+        DateTime m_dtStart = DateTime.Now;
         bool m_bFinished = true;
+        bool m_bFailed = false;
         Thread[] m_threads;
         Thread m_ThreadMain;
         Dictionary<string, TranslationArgs> m_htCounts = new Dictionary<string, TranslationArgs>();
@@ -57,10 +58,14 @@ namespace NDDFLoader
                 // working directory.
                 if ((!File.Exists(".\\NDDF.zip")) && (!File.Exists(".\\tblprodt.txt")))
                 {
-                    MessageBox.Show(this, "Unable to find Data Files.\n\nPlease put the NDC Data Files in the sample location as the NDDFLoader.exe", "Warning", 
-                        MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-                    m_bFinished = true;
-                    Close();
+                    // The box and the close run on the form's own thread.
+                    Invoke((MethodInvoker)delegate
+                    {
+                        MessageBox.Show(this, "Unable to find Data Files.\n\nPlease put the NDC Data Files in the sample location as the NDDFLoader.exe", "Warning", 
+                            MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+                        m_bFinished = true;
+                        Close();
+                    });
                     return;
                 }
 
@@ -230,8 +235,9 @@ namespace NDDFLoader
                 WaspLogger.Log(WtLogLevel.Error, "******** NDDF Loader Exception ******");
                 WaspLogger.Log(WtLogLevel.Error, ex.ToString());
                 // Any failure ends the load; setting m_bFinished afterwards lets the timer stop
-                // and the form close.
+                // and the form close, and m_bFailed keeps it from showing the load as finished.
                 MessageBox.Show(ex.ToString());
+                m_bFailed = true;
                 m_bFinished = true;
             }
         }
@@ -248,9 +254,9 @@ namespace NDDFLoader
         {
             // Only the first args object seen for each definition is kept; later calls for the
             // same definition add nothing.
-            if (!m_htCounts.ContainsKey(args.Definition))
+            lock (m_htCounts)
             {
-                lock (m_htCounts)
+                if (!m_htCounts.ContainsKey(args.Definition))
                 {
                     m_htCounts.Add(args.Definition, args);
                 }
@@ -296,8 +302,8 @@ namespace NDDFLoader
                     total += transArgs.RecordCount;
                 }
 
-                // Measured from the moment the engines were configured, so the time spent clearing
-                // tables counts as elapsed.
+                // Measured from the form's start until the engines are configured, then from that
+                // moment, so the time spent clearing tables counts as elapsed.
                 TimeSpan time = DateTime.Now.Subtract(m_dtStart);
                 double rps = (total / time.TotalSeconds);
                 // The added 0.001 keeps the divisor above zero before any record arrives. For
@@ -472,12 +478,15 @@ namespace NDDFLoader
 
         private void timerUpdateCounts_Tick(object sender, EventArgs e)
         {
-            // Once the load ends, the bar shows full and Cancel becomes Close.
+            // Once the load ends, Cancel becomes Close; the bar shows full only when it did not fail.
             if (m_bFinished)
             {
                 timerUpdateCounts.Stop();
-                pbPercent.Value = 100;
-                lblProgress.Text = "Finished";
+                if (!m_bFailed)
+                {
+                    pbPercent.Value = 100;
+                }
+                lblProgress.Text = m_bFailed ? "Failed" : "Finished";
                 btnCancel.Text = "Close";
             }
             else

@@ -120,70 +120,80 @@ namespace TransferEng
                 m_Import.Initialize();
             }
 
-            if (m_Export != null)
+            try
             {
-                m_Export.Initialize();
-            }
+                if (m_Export != null)
+                {
+                    m_Export.Initialize();
+                }
 
   
-            bool bContinue = true;
-            int nLineCount = 0;
-            TranslationArgs args = new TranslationArgs();
-            args.Definition = xd.Name;
-            while (bContinue && m_Import != null && m_Export != null)
-            {
-                nLineCount++;
-                try
+                bool bContinue = true;
+                int nLineCount = 0;
+                TranslationArgs args = new TranslationArgs();
+                args.Definition = xd.Name;
+                while (bContinue && m_Import != null && m_Export != null)
                 {
-                    DataRow dr = Translate();
-                    if (dr != null)
+                    nLineCount++;
+                    try
                     {
-                        args.RecordCount = nLineCount;
-                        m_Export.WriteRecord(dr);
-
-                        if (PostTranslateEvent != null)
+                        DataRow dr = Translate();
+                        if (dr != null)
                         {
-                            PostTranslateEvent(dr, args);
+                            args.RecordCount = nLineCount;
+                            m_Export.WriteRecord(dr);
+
+                            if (PostTranslateEvent != null)
+                            {
+                                PostTranslateEvent(dr, args);
+                            }
+
+                        }
+                        else
+                        {
+                            bContinue = false;
+                        }
+                    }
+                
+                
+                    catch (Wasp.DataAccess.WtDbException wdbe)
+                    {
+                        Log(Wasp.Utility.WtLogLevel.Error, 
+                            "Line Number: " + nLineCount +
+                            " in definition: " + xd.Name + "\n  " + wdbe.Message);
+                        if (wdbe.InnerException != null)
+                        {
+                            Log(Wasp.Utility.WtLogLevel.Error, wdbe.InnerException.Message);
                         }
 
+                        if (xd.TerminateOnError)
+                        {
+                            bContinue = false;
+                            throw wdbe;
+                        }
                     }
-                    else
+                    catch (Exception e)
                     {
-                        bContinue = false;
+                        Log(Wasp.Utility.WtLogLevel.Error,
+                            "Line Number: " + nLineCount +
+                            " in definition: " + xd.Name + "\n  " + e.Message);
+
+                        if (xd.TerminateOnError)
+                        {
+                            bContinue = false;
+                            throw new TransferException(
+                                TransferException.enumErrorCodes.TerminateOnError, 
+                                "Error Processing Record. Terminating Transfer");
+                        }
+                
                     }
                 }
-                
-                
-                catch (Wasp.DataAccess.WtDbException wdbe)
+            }
+            finally
+            {
+                if (m_Import != null)
                 {
-                    Log(Wasp.Utility.WtLogLevel.Error, 
-                        "Line Number: " + nLineCount +
-                        " in definition: " + xd.Name + "\n  " + wdbe.Message);
-                    if (wdbe.InnerException != null)
-                    {
-                        Log(Wasp.Utility.WtLogLevel.Error, wdbe.InnerException.Message);
-                    }
-
-                    if (xd.TerminateOnError)
-                    {
-                        bContinue = false;
-                        throw wdbe;
-                    }
-                }
-                catch (Exception e)
-                {
-                    Log(Wasp.Utility.WtLogLevel.Error,
-                        "Line Number: " + nLineCount +
-                        " in definition: " + xd.Name + "\n  " + e.Message);
-
-                    if (xd.TerminateOnError)
-                    {
-                        bContinue = false;
-                        throw new TransferException(
-                            TransferException.enumErrorCodes.TerminateOnError, 
-                            "Error Processing Record. Terminating Transfer");
-                    }
-                
+                    m_Import.Close();
                 }
             }
         }

@@ -51,6 +51,13 @@ namespace TransferEng
                 m_DataTable.Columns.Add(dc);
             }
         }
+
+        /// <summary>
+        /// Releases what Initialize opened.
+        /// </summary>
+        public virtual void Close()
+        {
+        }
         #endregion
 
         private DataTable m_DataTable = new DataTable();

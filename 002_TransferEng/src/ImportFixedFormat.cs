@@ -59,6 +59,11 @@ namespace TransferEng
 
             return dr;
         }
+
+        public override void Close()
+        {
+            m_srImport.Close();
+        }
         #endregion
 
     }

@@ -211,7 +211,7 @@ namespace TransferEng
         private FormatType GetFormatType( XmlNode childNode)
         {
             FormatType ret = FormatType.NotSpecified;
-            switch (childNode.Attributes["format"].Value.ToLower())
+            switch (childNode.Attributes["format"]?.Value.ToLower())
             {
                 case "fixed":
                     ret = FormatType.FixedFile;
