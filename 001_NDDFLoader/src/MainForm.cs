@@ -482,11 +482,15 @@ namespace NDDFLoader
             if (m_bFinished)
             {
                 timerUpdateCounts.Stop();
-                if (!m_bFailed)
+                if (m_bFailed)
+                {
+                    lblProgress.Text = "Failed";
+                }
+                else
                 {
                     pbPercent.Value = 100;
+                    lblProgress.Text = "Finished";
                 }
-                lblProgress.Text = m_bFailed ? "Failed" : "Finished";
                 btnCancel.Text = "Close";
             }
             else
