@@ -55,9 +55,7 @@ namespace TransferEng
                 return null;
             }
 
-            DataRow dr = ParseRecord(sRecord);
-
-            return dr;
+            return ParseRecord(sRecord);
         }
 
         public override void Close()

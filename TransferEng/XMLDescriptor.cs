@@ -180,7 +180,7 @@ namespace TransferEng
                     }
                     else if (childNode.Name.ToLower().Equals("on_error"))
                     {
-                        TerminateOnError = bool.Parse(childNode.Attributes["terminate"].Value.ToString());
+                        TerminateOnError = bool.Parse(childNode.Attributes["terminate"].Value);
                     }
                 }
             }
