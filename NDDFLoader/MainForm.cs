@@ -88,7 +88,7 @@ namespace NDDFLoader
                 Engine[] engs = new Engine[12];
                 // Twelve engines: one clears the tables, five do fixed imports, and up to six do
                 // optional imports.
-                for (int i = 0; i < 12; i++)
+                for (int i = 0; i < engs.Length; i++)
                 {
                     engs[i] = new Engine();
                     // Removing the handler before adding it keeps it from being attached twice.
