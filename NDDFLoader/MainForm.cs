@@ -24,7 +24,7 @@ namespace NDDFLoader
         bool m_bFailed = false;
         Thread[] m_threads;
         Thread m_ThreadMain;
-        Dictionary<string, TranslationArgs> m_htCounts = new Dictionary<string, TranslationArgs>();
+        Dictionary<string, TranslationArgs> m_dictCounts = new Dictionary<string, TranslationArgs>();
 
         // Constructor
         public MainForm()
@@ -254,11 +254,11 @@ namespace NDDFLoader
         {
             // Only the first args object seen for each definition is kept; later calls for the
             // same definition add nothing.
-            lock (m_htCounts)
+            lock (m_dictCounts)
             {
-                if (!m_htCounts.ContainsKey(args.Definition))
+                if (!m_dictCounts.ContainsKey(args.Definition))
                 {
-                    m_htCounts.Add(args.Definition, args);
+                    m_dictCounts.Add(args.Definition, args);
                 }
             }
             // Returning true on every row.
@@ -289,12 +289,12 @@ namespace NDDFLoader
         {
             // Holding this lock keeps engine threads from adding entries while the dictionary is
             // enumerated.
-            lock (m_htCounts)
+            lock (m_dictCounts)
             {
                 // The status line is shown first, followed by one line per table.
                 string sText = m_sMessage + Environment.NewLine;
                 double total = 0;
-                foreach (TranslationArgs transArgs in m_htCounts.Values)
+                foreach (TranslationArgs transArgs in m_dictCounts.Values)
                 {
                     // Pads the definition to 20 characters so the counts line up in the
                     // fixed-width text box.
